@@ -1,0 +1,27 @@
+using UnityEngine;
+using System.Linq;
+
+namespace UnityEngine.UI.Extensions.Examples
+{
+    public class Example01CellDto
+    {
+        public string Message;
+    }
+
+    public class Example01Scene : MonoBehaviour
+    {
+        [SerializeField]
+        Example01ScrollView scrollView;
+
+        void Start()
+        {
+            // Builds 20 sample cells labelled "Cell 0" to "Cell 19" and passes them to the scroll
+            // view.
+            var cellData = Enumerable.Range(0, 20)
+                .Select(i => new Example01CellDto { Message = "Cell " + i })
+                .ToList();
+
+            scrollView.UpdateData(cellData);
+        }
+    }
+}
