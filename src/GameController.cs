@@ -4,15 +4,6 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 
-[System.Serializable]
-public class ITEMS {
-    public GameObject normalItem;
-    public GameObject brightItem;
-    public GameObject xItem;
-    public GameObject yItem;
-    public GameObject wrappedItem;
-}
-
 public class GameController : MonoBehaviour {
     public GameObject cellBgTopLeft;
     public GameObject cellBgTopRight;
@@ -3916,92 +3907,4 @@ public class GameController : MonoBehaviour {
         yield return new WaitForSeconds(waitTime);
         Common.ShowAds();
     }
-}
-public class ITEM_SET {
-    public Sprite sprite;
-    public int index;
-    public int amount;
-    public bool isDone;
-    public ITEM_SET(Sprite _sprite, int _index, int _amount) {
-        sprite = _sprite;
-        index = _index;
-        amount = _amount;
-        isDone = false;
-    }
-
-
-}
-public class GPair {
-    public GameObject _go;
-    public int val;
-    public GPair(GameObject go, int v) {
-        _go = go;
-        val = v;
-    }
-}
-
-public class MATCH_INFO {
-    public List<INDEXES> matchLst;
-    public bool checkDone;
-    public MATCH_INFO(List<INDEXES> lst, bool b) {
-        matchLst = lst;
-        checkDone = b;
-    }
-}
-
-public class POSSIBLE_SWAP {
-    public List<INDEXES> pwLst;
-}
-
-/// <summary>
-/// State of one board cell. itemVal -1 means empty, and values from 0 to itemLimit-1 are colours.
-/// "_ready" flags turn into the special piece on the next removal.
-/// </summary>
-public class ITEM_INFO {
-    public ITEM_INFO(GameObject _itemInst,
-                        int _row, int _col, int val) {
-        itemInst = _itemInst;
-        row = _row;
-        col = _col;
-        itemVal = val;
-        byWeapon = 0;
-        pro_x = false;
-        pro_x_ready = false;
-        pro_y = false;
-        pro_y_ready = false;
-        pro_bomb = false;
-        pro_wrapped = false;
-        pro_wrapped_ready = false;
-        pro_unWrapped = false;
-        pro_special5 = false;
-        pro_special5_ready = false;
-    }
-
-    public GameObject itemInst;
-    public int row, col, itemVal;
-    public int byWeapon;
-    public bool pro_x;
-    public bool pro_x_ready;
-    public bool pro_y;
-    public bool pro_y_ready;
-    public bool pro_bomb;
-    public bool pro_wrapped;
-    public bool pro_wrapped_ready;
-    public bool pro_unWrapped;
-    public bool pro_special5;
-    public bool pro_special5_ready;
-
-}
-
-public class ITEM_FALL_INFO {
-    public INDEXES startPos;
-    public INDEXES endPos;
-}
-
-/// <summary>
-/// Layers stacked on a cell. The last entry is the top one and is removed first.
-/// </summary>
-public class EXTRA_ITEM {
-    public List<GPair> itemOnTopLst = new List<GPair>();
-    public List<GPair> itemBgLst = new List<GPair>();
 }
