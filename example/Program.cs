@@ -1,0 +1,154 @@
+// The host: starts the game at StartScene, runs frames on the engine clock and takes typed commands
+// as the player's input, one a line, until `quit` or the end of input.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Program
+{
+    public const int SettleFrames = 5;
+    static readonly string[] Panels = { "IntroCanvas", "WinCanvas", "OutOfMoveCanvas", "OutOfMovePopup", "GameWinPopup", "StartInputPopup", "noMoreSwapGO", "noMoreMoveGO", "bonusTimeGO", "cheerGOLst" };
+
+    public static void Main()
+    {
+        Scenes.Register();
+        Engine.LoadScene("StartScene");
+        Engine.Step(SettleFrames);
+        Console.WriteLine("Commands: show | click NAME | swipe ROW COL up|down|left|right | tap X Y | wait SECONDS | quit");
+        string line;
+        while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+        {
+            if (line.Trim().Length == 0) continue;
+            Console.WriteLine(Run(line.Trim()));
+        }
+    }
+
+    // Runs one command, then a few frames so that a click's scene load takes place.
+    public static string Run(string command)
+    {
+        string[] words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        string result = "";
+        switch (words[0])
+        {
+            case "show":
+                return Show();
+            case "click" when words.Length == 2:
+                result = Click(words[1]) ? "clicked " + words[1] : "no active button " + words[1];
+                break;
+            case "swipe" when words.Length == 4:
+                result = Swipe(int.Parse(words[1]), int.Parse(words[2]), words[3]) ? "swiped" : "no piece at " + words[1] + " " + words[2];
+                break;
+            case "tap" when words.Length == 3:
+                Tap(new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0f));
+                result = "tapped";
+                break;
+            case "wait" when words.Length == 2:
+                Engine.Run(float.Parse(words[1]));
+                result = "waited " + words[1] + " s";
+                break;
+            default:
+                return "unknown command: " + command;
+        }
+        Engine.Step(SettleFrames);
+        return result;
+    }
+
+    public static bool Click(string name)
+    {
+        GameObject go = Engine.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy && (o.GetComponent<Button>() != null || o.GetComponent<IPointerClickHandler>() != null));
+        if (go == null) return false;
+        Button button = go.GetComponent<Button>();
+        if (button != null) button.onClick.Invoke();
+        else go.GetComponent<IPointerClickHandler>().OnPointerClick(new PointerEventData(null));
+        return true;
+    }
+
+    public static void Tap(Vector3 screen)
+    {
+        Input.PressMouse(screen);
+        Engine.Step();
+        Input.ReleaseMouse(screen);
+        Engine.Step();
+    }
+
+    // Mouse down on the piece at ROW COL, mouse up one cell away.
+    public static bool Swipe(int row, int col, string dir)
+    {
+        GameObject piece = Piece(row, col);
+        if (piece == null) return false;
+        Vector3 start = Camera.main.WorldToScreenPoint(piece.transform.position);
+        float cell = Camera.main.WorldToScreenPoint(new Vector3(piece.GetComponent<SpriteRenderer>().bounds.size.x / 0.94f, 0f, 0f)).x - Camera.main.WorldToScreenPoint(new Vector3(0f, 0f, 0f)).x;
+        Vector3 end = start;
+        if (dir == "up") end.y += cell;
+        else if (dir == "down") end.y -= cell;
+        else if (dir == "left") end.x -= cell;
+        else if (dir == "right") end.x += cell;
+        else return false;
+        Input.PressMouse(start);
+        Engine.Step();
+        Input.ReleaseMouse(end);
+        Engine.Step();
+        return true;
+    }
+
+    // The touchable piece named value_row_col, as GameController reads it.
+    public static GameObject Piece(int row, int col) =>
+        Engine.Objects.FirstOrDefault(o => o.activeInHierarchy && o.GetComponent<Collider2D>() != null && Cell(o.name) is int[] c && c[1] == row && c[2] == col);
+
+    static int[] Cell(string name)
+    {
+        string[] parts = name.Split('_');
+        int[] cell = new int[3];
+        if (parts.Length != 3) return null;
+        for (int k = 0; k < 3; k++)
+        {
+            if (!int.TryParse(parts[k], out cell[k])) return null;
+        }
+        return cell;
+    }
+
+    // The board as rows of piece values read from the pieces' names; "." where no piece stands.
+    public static int?[,] Board()
+    {
+        List<int[]> cells = Engine.Objects.Where(o => o.activeInHierarchy && o.GetComponent<Collider2D>() != null).Select(o => Cell(o.name)).Where(c => c != null).ToList();
+        if (cells.Count == 0) return null;
+        int?[,] board = new int?[cells.Max(c => c[1]) + 1, cells.Max(c => c[2]) + 1];
+        foreach (int[] c in cells) board[c[1], c[2]] = c[0];
+        return board;
+    }
+
+    public static string Show()
+    {
+        List<string> lines = new List<string> { "scene: " + SceneManager.GetActiveScene().name };
+        foreach (GameObject go in Engine.Objects.Where(o => o.activeInHierarchy))
+        {
+            string text = go.GetComponent<Text>()?.text ?? go.GetComponent<TextMeshPro>()?.text;
+            string label = go.name == "Text" || go.name == "Count" || go.name == "Mark" ? go.transform.parent.name + "/" + go.name : go.name;
+            if (!string.IsNullOrEmpty(text)) lines.Add("  " + label + ": " + text);
+        }
+        List<GameObject> active = Engine.Objects.Where(o => o.activeInHierarchy).ToList();
+        string off = string.Join(" ", active.Where(o => o.name.EndsWith("Off") && o.GetComponent<Image>() != null).Select(o => o.name));
+        if (off.Length > 0) lines.Add("off icons: " + off);
+        List<string> locked = active.Where(o => o.name == "Lock").Select(o => o.transform.parent.name).ToList();
+        if (locked.Count > 0) lines.Add("locked: " + locked.First() + " ... " + locked.Last() + " (" + locked.Count + ")");
+        string open = string.Join(" ", active.Where(o => Panels.Any(p => o.name.StartsWith(p))).Select(o => o.name));
+        lines.Add("open: " + (open.Length > 0 ? open : "none"));
+        int?[,] board = Board();
+        if (board != null)
+        {
+            lines.Add("board:");
+            for (int i = 0; i < board.GetLength(0); i++)
+            {
+                string row = "";
+                for (int j = 0; j < board.GetLength(1); j++) row += (board[i, j]?.ToString() ?? ".").PadLeft(4);
+                lines.Add(row);
+            }
+        }
+        return string.Join(Environment.NewLine, lines);
+    }
+}
