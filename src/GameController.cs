@@ -3166,12 +3166,12 @@ public class GameController : MonoBehaviour {
         if (!gameWinOpen && !isGameOver) {
             Debug.Log("Level finished.");
             int curSLv = GetCurrStarLevel();
-            FrameGameWin.Inst.FrameSetup(totalScore, curSLv);
-            gameWinOpen = true;
-
             if (curSLv < 0) {
                 curSLv = 0;
             }
+            FrameGameWin.Inst.FrameSetup(totalScore, curSLv);
+            gameWinOpen = true;
+
             int curLv = Common.GetIntVal(Common.KEY_CURR_LEVEL);
             Common.SetIntVal(Common.KEY_STAR_LEVEL + curLv.ToString(), curSLv);
 

@@ -62,7 +62,7 @@ public class RewardAds : MonoBehaviour
     }
 
     /// <summary>
-    /// If the placement is not ready, only a log is written. OutOfMove then gets neither
+    /// If the placement is not ready, only a log is written. FrameOutOfMove then gets neither
     /// RewardSuccess nor RewardFail.
     /// </summary>
     public void CallRewarded()
@@ -83,8 +83,8 @@ public class RewardAds : MonoBehaviour
     }
 
     /// <summary>
-    /// OutOfMove.Inst must exist when the ad closes. Skipped and Failed are treated the same way,
-    /// as a refused reward.
+    /// FrameOutOfMove.Inst must exist when the ad closes. Skipped and Failed are treated the same
+    /// way, as a refused reward.
     /// </summary>
     void HandleShowResult(ShowResult result)
     {
@@ -92,15 +92,15 @@ public class RewardAds : MonoBehaviour
         {
             case ShowResult.Finished:
                 Debug.Log("Video completed. User rewarded.");
-                OutOfMove.Inst.RewardSuccess();
+                FrameOutOfMove.Inst.RewardSuccess();
                 break;
             case ShowResult.Skipped:
                 Debug.LogWarning("Video was skipped.");
-                OutOfMove.Inst.RewardFail();
+                FrameOutOfMove.Inst.RewardFail();
                 break;
             case ShowResult.Failed:
                 Debug.LogError("Video failed to show.");
-                OutOfMove.Inst.RewardFail();
+                FrameOutOfMove.Inst.RewardFail();
                 break;
         }
     }    
