@@ -1314,6 +1314,7 @@ public class GameController : MonoBehaviour {
 
                         }
                         else {
+                            Common.PlayRightSwap();
                             ResetSuggestingSwap();
                             DecMoveNum();
                             // The values go back to their old cells first because SwapItem swaps
