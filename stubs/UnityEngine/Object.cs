@@ -90,6 +90,8 @@ namespace UnityEngine
         static object Remap(object value, Dictionary<Object, Object> map)
         {
             if (value is Object o) return map.TryGetValue(o, out Object c) ? c : o;
+            // Listeners added at run time stay with the original.
+            if (value is Events.UnityEvent) return Activator.CreateInstance(value.GetType());
             if (value is IList list && value.GetType().IsGenericType)
             {
                 var copy = (IList)Activator.CreateInstance(value.GetType());
