@@ -54,6 +54,7 @@ namespace UnityEngine
             try { scenes[name](); }
             finally { building = false; }
             foreach (MonoBehaviour b in behaviours.ToArray()) TryAwake(b);
+            FlushDestroy();
         }
 
         public static void Step(int frames = 1)
@@ -108,9 +109,15 @@ namespace UnityEngine
             }
             DG.Tweening.TweenManager.Update(FrameTime);
             Input.EndFrame();
+            FlushDestroy();
+            if (pendingScene != null) LoadScene(pendingScene);
+        }
+
+        // What a loaded scene's Awakes destroy is gone before any Start, as in Unity.
+        static void FlushDestroy()
+        {
             foreach (Object o in toDestroy.ToArray()) DestroyNow(o);
             toDestroy.Clear();
-            if (pendingScene != null) LoadScene(pendingScene);
         }
 
         static bool Live(MonoBehaviour b) => !b.destroyed && b.owner.activeInHierarchy;
