@@ -66,7 +66,7 @@ namespace UnityEngine.UI.Extensions
         {
             while (cellBase != null && cells.Count < cellData.Count)
             {
-                GameObject go = Instantiate(cellBase, Vector3.one * 0f, Quaternion.identity);
+                GameObject go = Instantiate(cellBase, new Vector3(), Quaternion.identity);
                 go.transform.SetParent(cellContainer);
                 go.SetActive(true);
                 cells.Add(go.GetComponent<FancyScrollViewCell<TData, TContext>>());

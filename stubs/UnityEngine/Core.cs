@@ -49,8 +49,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-
-        public static float time => (float)Engine.clock;
     }
 
     public static class Application

@@ -143,8 +143,6 @@ namespace UnityEngine
             }
         }
 
-        public GameObject() : this("New Game Object") { }
-
         public override string name { get => objectName; set => objectName = value; }
 
         public GameObject gameObject => this;
@@ -221,8 +219,6 @@ namespace UnityEngine
 
         public Transform transform => gameObject.transform;
 
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-
         public override string name { get => owner.name; set => owner.name = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
@@ -286,7 +282,7 @@ namespace UnityEngine
     }
 
     // No rotation: world values are the parents' positions and scales applied in turn.
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform parentTransform;
@@ -301,8 +297,6 @@ namespace UnityEngine
         public int childCount => children.Count;
 
         public Transform GetChild(int index) => children[index];
-
-        public IEnumerator GetEnumerator() => children.GetEnumerator();
 
         public Vector3 lossyScale
         {
