@@ -149,10 +149,12 @@ public static class Scenes
     static void BuildGameController()
     {
         GameController game = new GameObject("GameController").AddComponent<GameController>();
+        game.scoreGO = Prefab("scoreGO", false, prefab => Child(prefab, "Text").AddComponent<TextMeshPro>());
         string[] pieces = { "items", "special5Item", "itemStaticLst", "itemTileUnderLst", "itemTileCollectLst" };
         foreach (FieldInfo f in typeof(GameController).GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
             bool collider = Array.IndexOf(pieces, f.Name) >= 0;
+            if (f.GetValue(game) != null) continue;
             if (f.FieldType == typeof(GameObject))
             {
                 f.SetValue(game, Prefab(f.Name, collider));
@@ -168,7 +170,6 @@ public static class Scenes
                 f.SetValue(game, new[] { Prefab(f.Name + 0), Prefab(f.Name + 1) });
             }
         }
-        game.scoreGO = Prefab("scoreGO", false, prefab => Child(prefab, "Text").AddComponent<TextMeshPro>());
         game.items = new List<ITEMS>();
         for (int c = 0; c < 6; c++)
         {
