@@ -1,10 +1,5 @@
-using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
-using GoogleMobileAds.Api;
 using UnityEngine;
-using UnityEngine.Advertisements;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // Jobs 8-19 of shared/JOBS.md, played on the host's GameScene.
