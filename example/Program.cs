@@ -141,6 +141,8 @@ public static class Program
         int?[,] board = Board();
         if (board != null)
         {
+            int Covers(string prefix) => active.Count(o => o.name.StartsWith(prefix));
+            lines.Add("covers: " + Covers("bg_blur_") + " background layers, " + (Covers("lock_") + Covers("top_lock_")) + " locks, " + Covers("OnTop_") + " on-top pieces");
             lines.Add("board:");
             for (int i = 0; i < board.GetLength(0); i++)
             {
