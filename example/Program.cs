@@ -125,13 +125,13 @@ public static class Program
     public static string Show()
     {
         List<string> lines = new List<string> { "scene: " + SceneManager.GetActiveScene().name };
-        foreach (GameObject go in Engine.Objects.Where(o => o.activeInHierarchy))
+        List<GameObject> active = Engine.Objects.Where(o => o.activeInHierarchy).ToList();
+        foreach (GameObject go in active)
         {
             string text = go.GetComponent<Text>()?.text ?? go.GetComponent<TextMeshPro>()?.text;
             string label = go.name == "Text" || go.name == "Count" || go.name == "Mark" ? go.transform.parent.name + "/" + go.name : go.name;
             if (!string.IsNullOrEmpty(text)) lines.Add("  " + label + ": " + text);
         }
-        List<GameObject> active = Engine.Objects.Where(o => o.activeInHierarchy).ToList();
         string off = string.Join(" ", active.Where(o => o.name.EndsWith("Off") && o.GetComponent<Image>() != null).Select(o => o.name));
         if (off.Length > 0) lines.Add("off icons: " + off);
         List<string> locked = active.Where(o => o.name == "Lock").Select(o => o.transform.parent.name).ToList();

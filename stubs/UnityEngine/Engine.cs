@@ -68,8 +68,6 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject go in objects.ToArray()) DestroyNow(go);
-            objects.Clear();
-            behaviours.Clear();
             toDestroy.Clear();
             errors.Clear();
             DG.Tweening.TweenManager.tweens.Clear();

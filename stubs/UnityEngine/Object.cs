@@ -145,8 +145,6 @@ namespace UnityEngine
 
         public override string name { get => objectName; set => objectName = value; }
 
-        public GameObject gameObject => this;
-
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         internal void Attach(Component c)
