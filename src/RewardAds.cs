@@ -62,7 +62,7 @@ public class RewardAds : MonoBehaviour
     }
 
     /// <summary>
-    /// If the placement is not ready, only a log is written. FrameOutOfMove then gets neither
+    /// If the placement is not ready, only a log is written. Neither popup then gets
     /// RewardSuccess nor RewardFail.
     /// </summary>
     public void CallRewarded()
@@ -83,8 +83,9 @@ public class RewardAds : MonoBehaviour
     }
 
     /// <summary>
-    /// FrameOutOfMove.Inst must exist when the ad closes. Skipped and Failed are treated the same
-    /// way, as a refused reward.
+    /// An open OutOfMove popup takes the result, else FrameOutOfMove.Inst, which must then exist.
+    /// A destroyed popup compares equal to null. Skipped and Failed are treated the same way, as a
+    /// refused reward.
     /// </summary>
     void HandleShowResult(ShowResult result)
     {
@@ -92,15 +93,15 @@ public class RewardAds : MonoBehaviour
         {
             case ShowResult.Finished:
                 Debug.Log("Video completed. User rewarded.");
-                FrameOutOfMove.Inst.RewardSuccess();
+                if (OutOfMove.Inst != null) OutOfMove.Inst.RewardSuccess(); else FrameOutOfMove.Inst.RewardSuccess();
                 break;
             case ShowResult.Skipped:
                 Debug.LogWarning("Video was skipped.");
-                FrameOutOfMove.Inst.RewardFail();
+                if (OutOfMove.Inst != null) OutOfMove.Inst.RewardFail(); else FrameOutOfMove.Inst.RewardFail();
                 break;
             case ShowResult.Failed:
                 Debug.LogError("Video failed to show.");
-                FrameOutOfMove.Inst.RewardFail();
+                if (OutOfMove.Inst != null) OutOfMove.Inst.RewardFail(); else FrameOutOfMove.Inst.RewardFail();
                 break;
         }
     }    

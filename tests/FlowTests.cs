@@ -263,8 +263,6 @@ public class FlowTests
         Tap("MoreMoves");
         Engine.Run(0.5f);
         Assert.Equal(30, Play.Moves);
-        GameFace.Inst.OutOfMoveClose();
-        Engine.Step();
         Assert.Null(Play.Find("Cover(Clone)"));
         Assert.Null(Play.Find("OutOfMovePopup(Clone)"));
         GameFace.Inst.OutOfMove(goals);
