@@ -1,5 +1,6 @@
-// The host: starts the game at StartScene, runs frames on the engine clock and takes typed commands
-// as the player's input, one a line, until `quit` or the end of input.
+// The host: starts the game at StartScene, or at the scene named on the command line, runs frames
+// on the engine clock and takes typed commands as the player's input, one a line, until `quit` or
+// the end of input.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,16 +9,17 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
 
 public static class Program
 {
     public const int SettleFrames = 5;
     static readonly string[] Panels = { "IntroCanvas", "WinCanvas", "OutOfMoveCanvas", "OutOfMovePopup", "GameWinPopup", "StartInputPopup", "noMoreSwapGO", "noMoreMoveGO", "bonusTimeGO", "cheerGOLst" };
 
-    public static void Main()
+    public static void Main(string[] args)
     {
         Scenes.Register();
-        Engine.LoadScene("StartScene");
+        Engine.LoadScene(args.Length > 0 ? args[0] : "StartScene");
         Engine.Step(SettleFrames);
         Console.WriteLine("Commands: show | click NAME | swipe ROW COL up|down|left|right | tap X Y | wait SECONDS | quit");
         string line;
@@ -131,6 +133,8 @@ public static class Program
             string text = go.GetComponent<Text>()?.text ?? go.GetComponent<TextMeshPro>()?.text;
             string label = go.name == "Text" || go.name == "Count" || go.name == "Mark" ? go.transform.parent.name + "/" + go.name : go.name;
             if (!string.IsNullOrEmpty(text)) lines.Add("  " + label + ": " + text);
+            SoftMaskScript mask = go.GetComponent<SoftMaskScript>();
+            if (mask != null) lines.Add("  " + go.name + ": CutOff " + mask.CutOff.ToString("0.###"));
         }
         string off = string.Join(" ", active.Where(o => o.name.EndsWith("Off") && o.GetComponent<Image>() != null).Select(o => o.name));
         if (off.Length > 0) lines.Add("off icons: " + off);

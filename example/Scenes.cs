@@ -1,5 +1,6 @@
-// The host's part of Unity: the four scenes of the game built in code from blank placeholder
-// sprites, holding the objects, components, references, tags and colliders that the scripts read.
+// The host's part of Unity: the four scenes of the game and the UI Extensions example scenes built
+// in code from blank placeholder sprites, holding the objects, components, references, tags and
+// colliders that the scripts read.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -22,6 +23,10 @@ public static class Scenes
         Engine.RegisterScene("LevelScene", BuildLevelScene);
         Engine.RegisterScene("MedScene", BuildMedScene);
         Engine.RegisterScene("GameScene", BuildGameScene);
+        Engine.RegisterScene("Example01Scene", () => BuildScrollScene(typeof(Example01Scene), typeof(Example01ScrollView), typeof(Example01ScrollViewCell), false));
+        Engine.RegisterScene("Example02Scene", () => BuildScrollScene(typeof(Example02Scene), typeof(Example02ScrollView), typeof(Example02ScrollViewCell), true));
+        Engine.RegisterScene("Example03Scene", () => BuildScrollScene(typeof(Example03Scene), typeof(Example03ScrollView), typeof(Example03ScrollViewCell), true));
+        Engine.RegisterScene("CooldownScene", BuildCooldownScene);
     }
 
     public static void BuildStartScene()
@@ -144,6 +149,34 @@ public static class Scenes
         NewButton("Close", outOfMove.frameOOfMGO.transform, outOfMove.Close);
         NewButton("MoreMoves", outOfMove.frameOOfMGO.transform, outOfMove.PlayVieoOn);
         outCanvas.gameObject.SetActive(false);
+    }
+
+    // A UI Extensions example as the inspector wires it: the scene, its scroll view with a position
+    // controller, and in the view a cell template (message text, and a button where the cell has
+    // one) and the container that the cells are made in.
+    static void BuildScrollScene(Type sceneType, Type viewType, Type cellType, bool button)
+    {
+        NewCamera();
+        GameObject viewGo = UiObject("ScrollView", NewCanvas("Canvas"));
+        Component view = viewGo.AddComponent(viewType);
+        Set(view, "scrollPositionController", viewGo.AddComponent<ScrollPositionController>());
+        GameObject cell = UiObject("Cell", viewGo.transform);
+        Component cellScript = cell.AddComponent(cellType);
+        Set(cellScript, "message", cell.AddComponent<Text>());
+        if (button) Set(cellScript, "button", cell.AddComponent<Button>());
+        Set(view, "cellBase", cell);
+        Set(view, "cellContainer", UiObject("Container", viewGo.transform).transform);
+        Set(new GameObject("Scene").AddComponent(sceneType), "scrollView", view);
+    }
+
+    // A cooldown button and the soft mask that its effect cuts off as the cooldown runs.
+    static void BuildCooldownScene()
+    {
+        NewCamera();
+        Transform canvas = NewCanvas("Canvas");
+        CooldownButton cooldown = UiObject("Cooldown", canvas).AddComponent<CooldownButton>();
+        cooldown.CooldownTimeout = 2f;
+        UiObject("Effect", canvas).AddComponent<CooldownEffect_SAUIM>().cooldown = cooldown;
     }
 
     static void BuildGameController()
