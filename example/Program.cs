@@ -4,8 +4,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GoogleMobileAds.Api;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -131,8 +133,10 @@ public static class Program
         foreach (GameObject go in active)
         {
             string text = go.GetComponent<Text>()?.text ?? go.GetComponent<TextMeshPro>()?.text;
-            string label = go.name == "Text" || go.name == "Count" || go.name == "Mark" ? go.transform.parent.name + "/" + go.name : go.name;
+            string label = go.name == "Text" || go.name == "Count" || go.name == "Mark" || go.name == "Star" || go.name == "Check" ? go.transform.parent.name + "/" + go.name : go.name;
             if (!string.IsNullOrEmpty(text)) lines.Add("  " + label + ": " + text);
+            Sprite picture = go.GetComponent<Image>()?.sprite;
+            if (picture != null) lines.Add("  " + label + ": [" + picture.name + "]");
             SoftMaskScript mask = go.GetComponent<SoftMaskScript>();
             if (mask != null) lines.Add("  " + go.name + ": CutOff " + mask.CutOff.ToString("0.###"));
         }
@@ -142,6 +146,13 @@ public static class Program
         if (locked.Count > 0) lines.Add("locked: " + locked.First() + " ... " + locked.Last() + " (" + locked.Count + ")");
         string open = string.Join(" ", active.Where(o => Panels.Any(p => o.name.StartsWith(p))).Select(o => o.name));
         lines.Add("open: " + (open.Length > 0 ? open : "none"));
+        if (AudioPlay.instance != null)
+        {
+            List<AudioClip> shots = AudioPlay.instance.audio.oneShots;
+            string effects = string.Join(" ", shots.Skip(shots.Count - Since("effects", shots.Count)).GroupBy(c => c.name).Select(g => g.Key + (g.Count() > 1 ? " x" + g.Count() : "")));
+            lines.Add("sound: music " + (AudioPlay.instance.audio.isPlaying ? "playing" : "stopped") + "; effects: " + (effects.Length > 0 ? effects : "none"));
+        }
+        lines.Add("ads: " + Since("interstitials", InterstitialAd.showCount) + " interstitials, " + Since("videos", Advertisement.showCount) + " rewarded videos");
         int?[,] board = Board();
         if (board != null)
         {
@@ -151,10 +162,28 @@ public static class Program
             for (int i = 0; i < board.GetLength(0); i++)
             {
                 string row = "";
-                for (int j = 0; j < board.GetLength(1); j++) row += (board[i, j]?.ToString() ?? ".").PadLeft(4);
+                for (int j = 0; j < board.GetLength(1); j++) row += (board[i, j] == null ? "." : board[i, j] + Kind(Piece(i, j))).PadLeft(5);
                 lines.Add(row);
             }
         }
         return string.Join(Environment.NewLine, lines);
+    }
+
+    // A special piece's kind, as its sprite shows it: x or y (striped), w (wrapped) or b (bright, a
+    // wrapped piece that has gone off once).
+    static string Kind(GameObject piece)
+    {
+        string sprite = piece?.GetComponent<SpriteRenderer>().sprite?.name ?? "";
+        return new[] { "XStripe", "YStripe", "Wrapped", "Bright" }.Any(sprite.StartsWith) ? sprite.Substring(0, 1).ToLower() : "";
+    }
+
+    static readonly Dictionary<string, int> seen = new Dictionary<string, int>();
+
+    // How much a count has grown since the last show; a count that the engine restarted counts from 0.
+    static int Since(string key, int count)
+    {
+        seen.TryGetValue(key, out int last);
+        seen[key] = count;
+        return count >= last ? count - last : count;
     }
 }

@@ -235,6 +235,7 @@ public static class Scenes
             task.itemGO = UiObject("Goal" + k, face.frameTaskGO.transform);
             task.itemGO.AddComponent<Image>();
             task.imgCheck = UiObject("Check", task.itemGO.transform).AddComponent<Image>();
+            task.imgCheck.sprite = NewSprite("Check");
             task.txtCount = UiObject("Count", task.itemGO.transform).AddComponent<Text>();
             task.imgCheck.gameObject.SetActive(false);
             task.itemGO.SetActive(false);
