@@ -23,7 +23,7 @@ public static class Program
         Scenes.Register();
         Engine.LoadScene(args.Length > 0 ? args[0] : "StartScene");
         Engine.Step(SettleFrames);
-        Console.WriteLine("Commands: show | click NAME | swipe ROW COL up|down|left|right | tap X Y | wait SECONDS | quit");
+        Console.WriteLine("Commands: show | click NAME [N] | swipe ROW COL up|down|left|right | tap X Y | wait SECONDS | quit");
         string line;
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
         {
@@ -41,8 +41,9 @@ public static class Program
         {
             case "show":
                 return Show();
-            case "click" when words.Length == 2:
-                result = Click(words[1]) ? "clicked " + words[1] : "no active button " + words[1];
+            case "click" when words.Length == 2 || words.Length == 3:
+                string target = string.Join(" ", words.Skip(1));
+                result = Click(words[1], words.Length == 3 ? int.Parse(words[2]) : 0) ? "clicked " + target : "no active button " + target;
                 break;
             case "swipe" when words.Length == 4:
                 result = Swipe(int.Parse(words[1]), int.Parse(words[2]), words[3]) ? "swiped" : "no piece at " + words[1] + " " + words[2];
@@ -62,9 +63,10 @@ public static class Program
         return result;
     }
 
-    public static bool Click(string name)
+    // Presses the index-th active button named name, counted from 0 in the order that show lists them.
+    public static bool Click(string name, int index = 0)
     {
-        GameObject go = Engine.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy && (o.GetComponent<Button>() != null || o.GetComponent<IPointerClickHandler>() != null));
+        GameObject go = Engine.Objects.Where(o => o.name == name && o.activeInHierarchy && (o.GetComponent<Button>() != null || o.GetComponent<IPointerClickHandler>() != null)).ElementAtOrDefault(index);
         if (go == null) return false;
         Button button = go.GetComponent<Button>();
         if (button != null) button.onClick.Invoke();
@@ -134,8 +136,10 @@ public static class Program
         {
             string text = go.GetComponent<Text>()?.text ?? go.GetComponent<TextMeshPro>()?.text;
             string label = go.name == "Text" || go.name == "Count" || go.name == "Mark" || go.name == "Star" || go.name == "Check" ? go.transform.parent.name + "/" + go.name : go.name;
-            if (!string.IsNullOrEmpty(text)) lines.Add("  " + label + ": " + text);
-            Sprite picture = go.GetComponent<Image>()?.sprite;
+            Image image = go.GetComponent<Image>();
+            bool highlighted = image != null && !image.color.Equals(Color.white);
+            if (!string.IsNullOrEmpty(text)) lines.Add("  " + label + ": " + text + (highlighted ? " (selected)" : ""));
+            Sprite picture = image?.sprite;
             if (picture != null) lines.Add("  " + label + ": [" + picture.name + "]");
             SoftMaskScript mask = go.GetComponent<SoftMaskScript>();
             if (mask != null) lines.Add("  " + go.name + ": CutOff " + mask.CutOff.ToString("0.###"));

@@ -163,7 +163,11 @@ public static class Scenes
         GameObject cell = UiObject("Cell", viewGo.transform);
         Component cellScript = cell.AddComponent(cellType);
         Set(cellScript, "message", cell.AddComponent<Text>());
-        if (button) Set(cellScript, "button", cell.AddComponent<Button>());
+        if (button)
+        {
+            Set(cellScript, "button", cell.AddComponent<Button>());
+            Set(cellScript, "image", cell.AddComponent<Image>());
+        }
         Set(view, "cellBase", cell);
         Set(view, "cellContainer", UiObject("Container", viewGo.transform).transform);
         Set(new GameObject("Scene").AddComponent(sceneType), "scrollView", view);

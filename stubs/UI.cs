@@ -58,6 +58,7 @@ namespace UnityEngine.UI
     public class Image : MonoBehaviour
     {
         public Sprite sprite;
+        public Color color = Color.white;
     }
 
     public class Slider : MonoBehaviour

@@ -32,14 +32,18 @@ public class ExampleTests
     }
 
     [Theory]
-    [InlineData("Example02Scene", typeof(Example02ScrollView), typeof(Example02ScrollViewCell))]
-    [InlineData("Example03Scene", typeof(Example03ScrollView), typeof(Example03ScrollViewCell))]
-    public void PressingACellSelectsIt(string scene, Type viewType, Type cellType)
+    [InlineData("Example02Scene", typeof(Example02ScrollViewCell))]
+    [InlineData("Example03Scene", typeof(Example03ScrollViewCell))]
+    public void PressingACellSelectsIt(string scene, Type cellType)
     {
         Load(scene);
-        GameObject cell = With(cellType).Single(c => c.GetComponent<Text>().text == "Cell 7");
-        cell.GetComponent<Button>().onClick.Invoke();
-        Assert.Equal(7, Play.Get<int>(Play.Get<object>(With(viewType).Single().GetComponent(viewType), "context"), "SelectedIndex"));
+        Image[] images = With(cellType).Select(c => c.GetComponent<Image>()).ToArray();
+        Color highlight = images[0].color;
+        Program.Run("click Cell(Clone) 7");
+        Assert.Equal("Cell 7", images[7].GetComponent<Text>().text);
+        Assert.Equal(highlight, images[7].color);
+        Assert.Equal(Color.white, images[0].color);
+        Assert.NotEqual(Color.white, highlight);
     }
 
     [Fact]

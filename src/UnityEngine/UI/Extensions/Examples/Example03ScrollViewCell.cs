@@ -8,6 +8,11 @@ namespace UnityEngine.UI.Extensions.Examples
         Text message = default;
         [SerializeField]
         Button button = default;
+        [SerializeField]
+        Image image = default;
+
+        static readonly Color selectedColor = new Color(1f, 0.8f, 0.2f, 1f);
+        static readonly Color plainColor = Color.white;
 
         Example03ScrollViewContext context;
 
@@ -27,6 +32,8 @@ namespace UnityEngine.UI.Extensions.Examples
         public override void UpdateContent(Example03CellDto itemData)
         {
             message.text = itemData.Message;
+            // The selected cell is drawn in the highlight colour.
+            image.color = DataIndex == context.SelectedIndex ? selectedColor : plainColor;
         }
 
         void OnPressedCell()
