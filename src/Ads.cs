@@ -40,12 +40,15 @@ public class Ads : MonoBehaviour
     }
 
     /// <summary>
-    /// Each call builds a new InterstitialAd, so any earlier one is no longer referenced and must
-    /// be loaded again.
+    /// Each call destroys any earlier InterstitialAd and builds a new one, which must be loaded
+    /// again.
     /// </summary>
     public void RequestInterstitial ()
     {
         //定位插屏视频
+        if (interstial != null) {
+            interstial.Destroy ();
+        }
         interstial = new InterstitialAd (admobAdsId);
 
 

@@ -1,6 +1,6 @@
 // Plain stand-ins of the ad services, no network and nothing drawn: Google Mobile Ads'
-// InterstitialAd and AdRequest, and Unity Ads' Advertisement. An ad loads at once; a shown video
-// reports Finished unless a test set another result.
+// InterstitialAd and AdRequest, and Unity Ads' Advertisement. An ad loads at once and stays live
+// until destroyed; a shown video reports Finished unless a test set another result.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -15,10 +15,16 @@ namespace GoogleMobileAds.Api
 
     public class InterstitialAd
     {
-        public static int showCount;
+        public static int showCount, liveCount;
         bool loaded;
 
-        public InterstitialAd(string adUnitId) { }
+        public InterstitialAd(string adUnitId) => liveCount++;
+
+        public void Destroy()
+        {
+            loaded = false;
+            liveCount--;
+        }
 
         public void LoadAd(AdRequest request) => loaded = true;
 

@@ -152,6 +152,7 @@ public class FlowTests
             Engine.Run(0.5f);
             Assert.Equal(scene, SceneManager.GetActiveScene().name);
             Assert.Equal(level, Play.Text("Level"));
+            Assert.Equal(1, InterstitialAd.liveCount);
         }
     }
 

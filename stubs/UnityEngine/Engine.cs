@@ -78,6 +78,7 @@ namespace UnityEngine
             Input.EndFrame();
             Advertisements.Advertisement.Reset();
             GoogleMobileAds.Api.InterstitialAd.showCount = 0;
+            GoogleMobileAds.Api.InterstitialAd.liveCount = 0;
         }
 
         static void Frame()
