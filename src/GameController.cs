@@ -468,7 +468,7 @@ public class GameController : MonoBehaviour {
                                                 0.7f * gDesignWidth,
                                                 "OnTop_" + i.ToString() + "_" + j.ToString(),
                                                 Common.ITEM_ZORDER + 1);
-                    GPair gPair = new GPair(tempGO, Common.ITEM_TILE_ON_TOP + val);
+                    GPair gPair = new GPair(tempGO, onTopIndex);
                     extraItemInfo[i, j].itemOnTopLst.Add(gPair);
 
                 }
@@ -1914,7 +1914,7 @@ public class GameController : MonoBehaviour {
                     }
                 );
         }
-        if (!bHappened) {
+        if (lst.Count == 0) {
             StartCoroutine(NextZicZacCol(Common.TIME_FALL, _colIndex));
         }
     }

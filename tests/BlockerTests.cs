@@ -15,6 +15,15 @@ public class BlockerTests
         return n;
     }
 
+    // The controller's coroutines still to run that are the named method.
+    static int Pending(string method)
+    {
+        int n = 0;
+        foreach (object c in Play.Get<System.Collections.IList>(Game, "coroutines"))
+            n += !Play.Get<bool>(c, "done") && Play.Get<object>(c, "routine").GetType().Name.Contains("<" + method + ">") ? 1 : 0;
+        return n;
+    }
+
     // Row 7 of the tiling reads 2 3 2 …: three 4s line up at columns 0 to 2 by a swipe down.
     static void RunOnRow7()
     {
@@ -111,6 +120,13 @@ public class BlockerTests
         RunOnRow7();
         Assert.Null(Play.Find("60_8_0"));
         Assert.Equal(tiles - 2, Goal(0));
+
+        // tests/Data/level_202 is level 5 with the on-top pieces as its goal; seed 3 leaves them all on the first board.
+        Play.TestLevel(202, 3);
+        Play.Settle();
+        int tops = Goal(0);
+        RunOnRow7();
+        Assert.Equal(tops - 2, Goal(0));
     }
 
     // Two runs at once take the pieces under the collect tile at (6, 1); it falls to the bottom and
@@ -136,7 +152,8 @@ public class BlockerTests
     }
 
     // A run on row 4 of tests/Data/level_20x pulls down the piece under the static one at (2, 2):
-    // straight falling leaves that cell empty, diagonal falling fills it from the side.
+    // straight falling leaves that cell empty, diagonal falling fills it from the side, one column
+    // step at a time.
     [Fact]
     public void StraightFallLeavesTheCellUnderABlockerAndDiagonalFallFillsIt()
     {
@@ -148,7 +165,9 @@ public class BlockerTests
             Play.Put(4, 4, 3);
             Play.Put(4, 5, 2);
             Play.Swipe(5, 2, "up");
-            Play.Settle();
+            int steps = 0;
+            for (int f = 0; f < 600 && !Game.touchAllowed; f++, Engine.Step()) steps = System.Math.Max(steps, Pending("NextZicZacCol"));
+            Assert.True(steps <= 1);
             Assert.Equal(level == 200, Program.Board()[3, 2] == null);
             Assert.NotNull(Play.Find("40_2_2"));
         }
