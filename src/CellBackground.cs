@@ -59,7 +59,7 @@ public class CellBackground : MonoBehaviour
             ret = Common.CELL_GAP_TOP_LEFT;
         } else if (isTopGap && isRightGap && isTopRightGap && (!isLeftGap && !isDownGap || (!isLeftGap && !isDownRightGap || (!isDownGap && !isTopLeftGap || !isTopLeftGap && !isDownLeftGap && !isDownRightGap)))) {
             ret = Common.CELL_GAP_TOP_RIGHT;
-        } else if (isRightGap && isDownGap && isDownRightGap && (!isTopGap && !isLeftGap)) {
+        } else if (isRightGap && isDownGap && isDownRightGap && (!isTopGap && !isLeftGap || (!isTopGap && !isDownLeftGap || (!isLeftGap && !isTopRightGap || !isTopRightGap && !isTopLeftGap && !isDownLeftGap)))) {
             ret = Common.CELL_GAP_BOTTOM_RIGHT;
         } else if (isDownGap && isLeftGap && isDownLeftGap && (!isTopGap && !isRightGap || (!isTopGap && !isDownRightGap || (!isRightGap && !isTopLeftGap || !isTopLeftGap && !isTopRightGap && !isDownRightGap)))) {
             ret = Common.CELL_GAP_BOTTOM_LEFT;

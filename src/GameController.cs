@@ -155,7 +155,7 @@ public class GameController : MonoBehaviour {
         }
         else if (inst != this) {
             //Destroy this GameObject component
-            Destroy(inst);
+            Destroy(gameObject);
         }
     }
 
@@ -2518,11 +2518,9 @@ public class GameController : MonoBehaviour {
 
                         mInfo.checkDone = true;
                     }
-                    else {
-                        ResetSwapIndex();
-                    }
                 }
             }
+            ResetSwapIndex();
 
             // estimatingCount is set to the number of cells removal coroutines were started for.
             // RemoveItem counts up to it before the fall phase is scheduled, so both numbers must

@@ -72,7 +72,7 @@ public class GameFace : MonoBehaviour
     public void ItemTask(List<ITEM_SET> lst)
     {
         RectTransform scrTaskRectTF = frameTaskGO.GetComponent<RectTransform>();
-        float h = itemTaskLst[0].itemGO.GetComponent<RectTransform>().rect.y;
+        float h = itemTaskLst[0].itemGO.GetComponent<RectTransform>().rect.height;
         // One goal is centred; two sit at plus and minus width/5; three at -width/4, 0 and
         // +width/4 of the task frame. With a 500-wide frame that gives -100 and 100, or -125, 0
         // and 125.

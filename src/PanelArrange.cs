@@ -24,7 +24,7 @@ public class PanelArrange : MonoBehaviour
         GridLayoutGroup glg = gameObject.GetComponentInChildren<GridLayoutGroup>();
         float cellSize = glg.cellSize.x;
         int col = glg.constraintCount;
-        float margin = 0.04f * Screen.width;
+        float margin = 0.04f * width;
         float spacingX = (width - col * cellSize - margin) / (col + 1);
         glg.padding.left = (int)spacingX + (int)(margin / 2f);
         glg.spacing = new Vector2(spacingX, spacingX);
