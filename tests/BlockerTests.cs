@@ -121,7 +121,8 @@ public class BlockerTests
         Assert.Null(Play.Find("60_8_0"));
         Assert.Equal(tiles - 2, Goal(0));
 
-        // tests/Data/level_202 is level 5 with the on-top pieces as its goal; seed 3 leaves them all on the first board.
+        // tests/Data/level_202 is level 5 with the on-top pieces as its goal; seed 3 leaves them all
+        // on the first board.
         Play.TestLevel(202, 3);
         Play.Settle();
         int tops = Goal(0);
