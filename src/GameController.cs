@@ -1895,7 +1895,6 @@ public class GameController : MonoBehaviour {
     /// column in that case.
     /// </summary>
     private void InstFall(List<ITEM_FALL_INFO> lst, int _colIndex) {
-        bool bHappened = false;
         for (int i = 0; i < lst.Count; i++) {
             float t = (lst[i].endPos.i - lst[i].startPos.i) * (Common.TIME_FALL);
             int movedI = lst[i].endPos.i;
@@ -1908,7 +1907,6 @@ public class GameController : MonoBehaviour {
                 ).OnComplete(
                     delegate () {
                         if (tempI >= lst.Count - 1) {
-                            bHappened = true;
                             StartCoroutine(NextZicZacCol(Common.TIME_FALL, _colIndex));
                         }
                     }
