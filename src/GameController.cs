@@ -833,15 +833,15 @@ public class GameController : MonoBehaviour {
         SwapInst(i0, j0, i1, j1);
     }
 
-    private bool IsIndexOutOfBound(int index, int bound) {
+    private bool IsIndexInBound(int index, int bound) {
         return index >= 0 && index < bound;
     }
 
     private bool IsSameVal(int i0, int j0, int i1, int j1) {
-        bool suitableIndex = IsIndexOutOfBound(i0, gNumRow) &&
-                             IsIndexOutOfBound(i1, gNumRow) &&
-                             IsIndexOutOfBound(j0, gNumCol) &&
-                             IsIndexOutOfBound(j1, gNumCol);
+        bool suitableIndex = IsIndexInBound(i0, gNumRow) &&
+                             IsIndexInBound(i1, gNumRow) &&
+                             IsIndexInBound(j0, gNumCol) &&
+                             IsIndexInBound(j1, gNumCol);
         if (suitableIndex) {
             if (itemInfo[i0, j0].itemVal == itemInfo[i1, j1].itemVal) {
                 return true;
@@ -1077,7 +1077,7 @@ public class GameController : MonoBehaviour {
         // from the middle row, with one column per TIME_LONG_DELAY step.
         if (val_0 == Common.ITEM_SPECIAL_VAL && val_1 == Common.ITEM_SPECIAL_VAL) {
             currScore = 4 * Common.START_SCORE;
-            int fallDelayIndex = gNumRow / 2;
+            int midRow = gNumRow / 2;
             estimatingCount = GetTotalActiveItems();
 
 
@@ -1098,7 +1098,7 @@ public class GameController : MonoBehaviour {
                             int tempK = k;
                             StartCoroutine(EveryCol(
                                 (tempK + 1) * Common.TIME_LONG_DELAY,
-                                fallDelayIndex,
+                                midRow,
                                 tempK)
                             );
                             StartCoroutine(PlayItemBreak((tempK + 1) * Common.TIME_LONG_DELAY));
@@ -1242,30 +1242,30 @@ public class GameController : MonoBehaviour {
 
     private int GetTotalForTripleLineAndCol(int startI, int startJ, int endI, int endJ) {
         int sum = 0;
-        if (IsIndexOutOfBound(startI - 1, gNumRow)) {
+        if (IsIndexInBound(startI - 1, gNumRow)) {
             sum += GetTotalActiveItemOnRow(startI - 1);
         }
         sum += GetTotalActiveItemOnRow(startI);
-        if (IsIndexOutOfBound(startI + 1, gNumRow)) {
+        if (IsIndexInBound(startI + 1, gNumRow)) {
             sum += GetTotalActiveItemOnRow(startI + 1);
         }
         return sum;
     }
 
     private void TripleLineAndCol(int startI, int startJ, int endI, int endJ) {
-        if (IsIndexOutOfBound(startI - 1, gNumRow)) {
+        if (IsIndexInBound(startI - 1, gNumRow)) {
             RemoveARow(startI - 1, startJ);
         }
         RemoveARow(startI, startJ);
-        if (IsIndexOutOfBound(startI + 1, gNumRow)) {
+        if (IsIndexInBound(startI + 1, gNumRow)) {
             RemoveARow(startI + 1, startJ);
         }
 
         RemoveACol(endI, endJ);
-        if (IsIndexOutOfBound(endJ - 1, gNumCol)) {
+        if (IsIndexInBound(endJ - 1, gNumCol)) {
             RemoveACol(endI, endJ - 1);
         }
-        if (IsIndexOutOfBound(endJ + 1, gNumCol)) {
+        if (IsIndexInBound(endJ + 1, gNumCol)) {
             RemoveACol(endI, endJ + 1);
         }
         Common.PlayItemBreak();
@@ -1616,11 +1616,11 @@ public class GameController : MonoBehaviour {
                 }
             }
             else {
-                int emptyIndex = TopColIndex(_colIndex);
+                int topIndex = TopColIndex(_colIndex);
                 // New pieces appear only in a column whose top cell counts as a spawn cell.
                 // Otherwise the hole waits to be filled diagonally.
-                if (emptyIndex > -1 && IsSpawnPos(emptyIndex, _colIndex)) {
-                    int blockIndex = GetBlockIndex(emptyIndex, _colIndex, tempHoleI, _colIndex);
+                if (topIndex > -1 && IsSpawnPos(topIndex, _colIndex)) {
+                    int blockIndex = GetBlockIndex(topIndex, _colIndex, tempHoleI, _colIndex);
                     if (blockIndex == -1) {
                         endIndex = new INDEXES(tempHoleI, _colIndex);
                     }
@@ -1755,15 +1755,15 @@ public class GameController : MonoBehaviour {
             else {
                 int leftEdge = j - 1;
                 int rightEdge = j + 1;
-                bool leftDiagEmpty = false;
-                bool rightDiagEmpty = false;
+                bool leftDiagOnBoard = false;
+                bool rightDiagOnBoard = false;
                 if (leftEdge >= 0) {
-                    leftDiagEmpty = gIArr[i - 1, leftEdge] > 0;
+                    leftDiagOnBoard = gIArr[i - 1, leftEdge] > 0;
                 }
                 if (rightEdge < gNumCol) {
-                    rightDiagEmpty = gIArr[i - 1, rightEdge] > 0;
+                    rightDiagOnBoard = gIArr[i - 1, rightEdge] > 0;
                 }
-                if (leftDiagEmpty || rightDiagEmpty) {
+                if (leftDiagOnBoard || rightDiagOnBoard) {
                     result = false;
                 }
                 else {
@@ -2994,7 +2994,7 @@ public class GameController : MonoBehaviour {
 
     }
 
-    private void IsStaticItem(int i, int j) {
+    private void RemoveIfStaticItem(int i, int j) {
         bool validI = i >= 0 && i < gNumRow;
         bool validJ = j >= 0 && j < gNumCol;
         if (validI && validJ) {
@@ -3014,10 +3014,10 @@ public class GameController : MonoBehaviour {
     }
 
     private void RemoveAdjItem(int i, int j) {
-        IsStaticItem(i - 1, j);
-        IsStaticItem(i, j - 1);
-        IsStaticItem(i, j + 1);
-        IsStaticItem(i + 1, j);
+        RemoveIfStaticItem(i - 1, j);
+        RemoveIfStaticItem(i, j - 1);
+        RemoveIfStaticItem(i, j + 1);
+        RemoveIfStaticItem(i + 1, j);
     }
 
     /// <summary>
@@ -3223,10 +3223,10 @@ public class GameController : MonoBehaviour {
         List<INDEXES> lst = new List<INDEXES>();
         for (int i = 0; i < gNumRow; i++) {
             for (int j = 0; j < gNumCol; j++) {
-                bool inavtiveStatus = !itemInfo[i, j].pro_wrapped &&
+                bool notSpecial = !itemInfo[i, j].pro_wrapped &&
                             !itemInfo[i, j].pro_special5 && !itemInfo[i, j].pro_x
                             && !itemInfo[i, j].pro_y;
-                if (itemInfo[i, j].itemVal >= 0 && itemInfo[i, j].itemVal < itemLimit && inavtiveStatus) {
+                if (itemInfo[i, j].itemVal >= 0 && itemInfo[i, j].itemVal < itemLimit && notSpecial) {
                     lst.Add(new INDEXES(i, j));
                 }
             }
@@ -3261,7 +3261,7 @@ public class GameController : MonoBehaviour {
     private void RemoveNeighbors(int i, int j) {
         for (int k = i - 1; k < i + 2; k++) {
             for (int m = j - 1; m < j + 2; m++) {
-                if (IsIndexOutOfBound(k, gNumRow) && IsIndexOutOfBound(m, gNumCol)) {
+                if (IsIndexInBound(k, gNumRow) && IsIndexInBound(m, gNumCol)) {
                     if (itemInfo[k, m].itemInst != null) {
                         StartCoroutine(RemoveItem(Common.TIME_TINY_DELAY, k, m, 4));
                     }
@@ -3750,28 +3750,28 @@ public class GameController : MonoBehaviour {
                                     i - 1, j + 1);
                     }
                     // right
-                    bool Swap2AdjUp1_0 = IsPossibleSwap(i, j,
+                    bool swap2NearDown0_0 = IsPossibleSwap(i, j,
                                                             i + 2, j,
                                                             i + 1, j - 1)
                                             &&
                                             IsActiveItem(i + 1, j) &&
                                             IsActiveItem(i + 1, j - 1);
 
-                    if (Swap2AdjUp1_0) {
+                    if (swap2NearDown0_0) {
                         MakeSwapLst(pwLst,
                                     i, j,
                                     i + 2, j,
                                     i + 1, j - 1);
                     }
 
-                    bool Swap2AdjUp1_1 = IsPossibleSwap(i, j,
+                    bool swap2NearDown0_1 = IsPossibleSwap(i, j,
                                                             i + 2, j,
                                                             i + 1, j + 1)
                                             &&
                                             IsActiveItem(i + 1, j) &&
                                             IsActiveItem(i + 1, j + 1);
 
-                    if (Swap2AdjUp1_1) {
+                    if (swap2NearDown0_1) {
                         MakeSwapLst(pwLst,
                                     i, j,
                                     i + 2, j,
@@ -3786,8 +3786,8 @@ public class GameController : MonoBehaviour {
                             swap2AdjUp0_0 ||
                             swap2AdjUp0_1 ||
                             swap2AdjUp0_2 ||
-                            Swap2AdjUp1_0 ||
-                            Swap2AdjUp1_1;
+                            swap2NearDown0_0 ||
+                            swap2NearDown0_1;
 
                     if (found) {
                         break;
@@ -3835,12 +3835,12 @@ public class GameController : MonoBehaviour {
         yield return new WaitForSeconds(waitTime);
         for (int i = 0; i < gNumRow; i++) {
             for (int j = 0; j < gNumCol; j++) {
-                bool specialMechStatus = !itemInfo[i, j].pro_special5 && !itemInfo[i, j].pro_x
+                bool notSpecial = !itemInfo[i, j].pro_special5 && !itemInfo[i, j].pro_x
                                             && !itemInfo[i, j].pro_wrapped && !itemInfo[i, j].pro_y;
                 bool normalItems = itemInfo[i, j].itemVal >= 0 && itemInfo[i, j].itemVal < itemLimit;
                 int tempI = i;
                 int tempJ = j;
-                if (specialMechStatus && normalItems) {
+                if (notSpecial && normalItems) {
 
 
                     Destroy(itemInfo[i, j].itemInst);

@@ -387,10 +387,10 @@ public class GameFace : MonoBehaviour
         else if (level == 2)
             v = 1.0f;
 
-        var fillRatio = sliderGO.GetComponent<Slider>();
-        fillRatio.value = (v * fillRatio.maxValue);
+        var slider = sliderGO.GetComponent<Slider>();
+        slider.value = (v * slider.maxValue);
 
-        var starScr = fillRatio.GetComponent<Star>();
+        var starScr = slider.GetComponent<Star>();
         starScr.SetStarLevel(level);
     }
 

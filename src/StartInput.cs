@@ -107,9 +107,9 @@ public class StartInput : MonoBehaviour
             {
                 // A zero-length ray hits whatever 2D collider lies under the pointer. The button
                 // needs a collider and the BTN_START_PLAY tag.
-                RaycastHit2D hits = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
+                RaycastHit2D hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
 
-                if (hits && hits.transform.gameObject.tag == "BTN_START_PLAY")
+                if (hit && hit.transform.gameObject.tag == "BTN_START_PLAY")
                 {
                     Debug.Log("Start Play");
                     pressOnce = false;
