@@ -193,7 +193,6 @@ public class Common : MonoBehaviour {
    }
 
    public static void GetLevelInfo (string fileName, ref int numMove, List<ITEM_COLLECT_INPUT> itemCollectLst, List<int> starScores, ref int itemLimit, ref int fallOption) {
-      int numRow = 6;
       List<string> itemInfoLst = new List<string> ();
 
       TextAsset _text = Resources.Load (fileName) as TextAsset;

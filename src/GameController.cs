@@ -432,7 +432,6 @@ public class GameController : MonoBehaviour {
                     // offset 2 stacks 3 layers at ITEM_ZORDER-3, -2 and -1, and each hit removes
                     // the top one.
                     for (int k = 0; k < val - (Common.ITEM_BG_BLUR) + 1; k++) {
-                        int cnt = extraItemInfo[i, j].itemBgLst.Count;
                         GameObject tempGO = InstGO(
                             GetRightGO(Common.ITEM_BG_BLUR + k),
                             gPosArr[i, j],
@@ -583,7 +582,6 @@ public class GameController : MonoBehaviour {
     private void InstBgItem(int val, int i, int j, int corner = 0) {
         string name = "bg_" + i.ToString() + "_" + j.ToString();
         int order = Common.ITEM_BG_ZORDER;
-        float bgWidth = gBgDesignWidth;
         if (val == Common.CELL_NORMAL) {
             InstGO(cellBgNormal, gPosArr[i, j], gBgDesignWidth, name, order);
         }
@@ -1513,8 +1511,7 @@ public class GameController : MonoBehaviour {
         itemInfo[des_i, des_j].pro_unWrapped = itemInfo[src_i, src_j].pro_unWrapped;
         itemInfo[des_i, des_j].pro_special5_ready = itemInfo[src_i, src_j].pro_special5_ready;
         itemInfo[des_i, des_j].pro_special5 = itemInfo[src_i, src_j].pro_special5;
-        GameObject go = InstRightItem(val, des_i, des_j);
-        itemInfo[des_i, des_j].itemInst = go;
+        itemInfo[des_i, des_j].itemInst = InstRightItem(val, des_i, des_j);
 
         Destroy(itemInfo[src_i, src_j].itemInst);
 
@@ -2271,7 +2268,6 @@ public class GameController : MonoBehaviour {
 
     private List<INDEXES> CountBomb() {
         List<INDEXES> lst = new List<INDEXES>();
-        int itemCnt = 0;
         for (int i = 0; i < gNumRow; i++) {
             for (int j = 0; j < gNumCol; j++) {
                 if (itemInfo[i, j].pro_unWrapped) {
@@ -2674,8 +2670,7 @@ public class GameController : MonoBehaviour {
 
 
     private void BreakTop(int val, int i, int j) {
-        int tempVal = Common.ITEM_TILE_ON_TOP + val - Common.ITEM_TILE_UNDER;
-        RndParticles(tempVal, i, j);
+        RndParticles(Common.ITEM_TILE_ON_TOP + val - Common.ITEM_TILE_UNDER, i, j);
     }
 
     private void BreakBkg(int val, int i, int j) {
@@ -3024,15 +3019,9 @@ public class GameController : MonoBehaviour {
     /// Only values that are goals of this level fly to the goal panel. Everything else is ignored.
     /// </summary>
     private void ItemCollect(int val, int i, int j) {
-        int index = -1;
-        GameObject go = null;
-        int revVal = val;
-
         for (int k = 0; k < itemCollectLst.Count; k++) {
             if (itemCollectLst[k].itemIndex == val) {
-                index = k;
-                go = GetRightGO(val);
-                FlyUp(go, revVal, i, j, index);
+                FlyUp(GetRightGO(val), val, i, j, k);
                 break;
             }
         }
@@ -3125,8 +3114,7 @@ public class GameController : MonoBehaviour {
         for (int i = 0; i < filterLst.Count; i++) {
             time += 1.2f * Common.TIME_DELAY;
             StartCoroutine(Turn(time, filterLst[i].i, filterLst[i].j));
-            int tempI = i;
-            if (tempI == filterLst.Count - 1) {
+            if (i == filterLst.Count - 1) {
                 int rndVal = RndInt(0, filterLst.Count);
                 currScore = Common.START_SCORE;
                 isLast = true;
@@ -3239,10 +3227,9 @@ public class GameController : MonoBehaviour {
     /// is destroyed.
     /// </summary>
     private void InstCircleBlur(int cI, float sc_up, int i, int j) {
-        float omega = 0.2f;
         float scaleUp = sc_up * item_scale;
         GameObject circleInst = InstGO(circleBlurArr[cI], gPosArr[i, j],
-                                            omega * gDesignWidth,
+                                            0.2f * gDesignWidth,
                                             "circle_blur_" + cI.ToString(),
                                             Common.ITEM_ZORDER + 1);
         circleInst.transform.DOScale(
@@ -3838,8 +3825,6 @@ public class GameController : MonoBehaviour {
                 bool notSpecial = !itemInfo[i, j].pro_special5 && !itemInfo[i, j].pro_x
                                             && !itemInfo[i, j].pro_wrapped && !itemInfo[i, j].pro_y;
                 bool normalItems = itemInfo[i, j].itemVal >= 0 && itemInfo[i, j].itemVal < itemLimit;
-                int tempI = i;
-                int tempJ = j;
                 if (notSpecial && normalItems) {
 
 

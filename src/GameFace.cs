@@ -43,7 +43,6 @@ public class GameFace : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        float scaleFactor = Screen.width / Common.SCR_DESIGN_WIDTH;
 
     }
 
