@@ -12,7 +12,7 @@ public class FrameGameWin : MonoBehaviour {
    public GameObject myCanvas, frameGWGO;
    public Text txtScore;
    public static FrameGameWin Inst;
-   float canvasWidth = 750f;
+   float canvasWidth = Common.SCR_DESIGN_WIDTH;
    [SerializeField]public List<GameObject> starDisableLst;
    [SerializeField]public List<Image> starLst;
 

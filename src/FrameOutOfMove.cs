@@ -12,7 +12,7 @@ using UnityEngine.SceneManagement;
 public class FrameOutOfMove : MonoBehaviour {
    public GameObject myCanvas, frameOOfMGO;
    public static FrameOutOfMove Inst;
-   float canvasWidth = 750f;
+   float canvasWidth = Common.SCR_DESIGN_WIDTH;
 
    void Awake () {
       if (Inst == null) {

@@ -145,8 +145,8 @@ public class GameController : MonoBehaviour {
 
     void Awake() {
         Application.targetFrameRate = 60;
-        // Half the screen height divided by 100, so one world unit spans 100 screen pixels.
-        Camera.main.orthographicSize = Screen.height / 100f / 2f;
+        // Half the screen height divided by PPU, so one world unit spans 100 screen pixels.
+        Camera.main.orthographicSize = Screen.height / Common.PPU / 2f;
 
         //Check if instance already exists
         if (inst == null) {
@@ -207,7 +207,7 @@ public class GameController : MonoBehaviour {
         else if (fallOption == 1) {
             isStraight = false;
         }
-        else if (fallOption == 801) {
+        else if (fallOption == Common.ITEM_COLLECT_RND) {
             isStraight = false;
             bRndCollect = true;
         }
@@ -393,10 +393,10 @@ public class GameController : MonoBehaviour {
             for (int j = 0; j < gNumCol; j++) {
                 int val = gIArr[i, j];
                 if (gIArr[i, j] == 0) {
-                    itemInfo[i, j] = new ITEM_INFO(null, i, j, -10);
+                    itemInfo[i, j] = new ITEM_INFO(null, i, j, Common.CELL_DEFAULT_HOLE);
                 }
 
-                else if (gIArr[i, j] == 1 || gIArr[i, j] == 50) {   // normal items
+                else if (gIArr[i, j] == 1 || gIArr[i, j] == Common.ITEM_UP_FIX_COVER) {   // normal items
 
                     int rndVal = RndInt(0, itemLimit);
                     GameObject go = InstGO(items[rndVal].normalItem,
@@ -464,7 +464,7 @@ public class GameController : MonoBehaviour {
                     int onTopIndex = Common.ITEM_TILE_ON_TOP + val - Common.ITEM_TILE_UNDER;
                     GameObject tempGO = InstGO(GetRightGO(onTopIndex),
                                                 gPosArr[i, j],
-                                                0.7f * gDesignWidth,
+                                                Common.ITEM_ON_TOP_SCALE * gDesignWidth,
                                                 "OnTop_" + i.ToString() + "_" + j.ToString(),
                                                 Common.ITEM_ZORDER + 1);
                     GPair gPair = new GPair(tempGO, onTopIndex);
@@ -996,7 +996,7 @@ public class GameController : MonoBehaviour {
     }
 
     private int GetItemType(int i, int j) {
-        int type = 0;
+        int type = Common.TYPE_ITEM_NORMAL;
         if (itemInfo[i, j].pro_x) {
             type = Common.TYPE_ITEM_X_STRIPE;
         }
@@ -1010,7 +1010,7 @@ public class GameController : MonoBehaviour {
             type = Common.TYPE_ITEM_SPECIAL5;
         }
         else {
-            type = 0;
+            type = Common.TYPE_ITEM_NORMAL;
         }
         return type;
     }
@@ -1486,7 +1486,7 @@ public class GameController : MonoBehaviour {
         int countHole = 0;
         if (_colIndex >= 0 && _colIndex < gNumCol) {
             for (int i = gNumRow - 1; i >= 0; i--) {
-                if (itemInfo[i, _colIndex].itemVal == -1) {
+                if (itemInfo[i, _colIndex].itemVal == Common.CELL_EMPTY) {
                     countHole++;
                 }
             }
@@ -1572,7 +1572,7 @@ public class GameController : MonoBehaviour {
     private void FallFilter(List<ITEM_FALL_INFO> lst, int holeIndex, int _colIndex, int count) {
         int tempHoleI = holeIndex;
         for (; tempHoleI >= 0; tempHoleI--) {
-            if (itemInfo[tempHoleI, _colIndex].itemVal == -1) {
+            if (itemInfo[tempHoleI, _colIndex].itemVal == Common.CELL_EMPTY) {
                 break;
             }
         }
