@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 11 and the blockers it rests on, each broken as a player breaks it, and the two ways of falling.
+// Goals and the blockers they rest on, each broken as a player breaks it, and the two ways of falling.
 public class BlockerTests
 {
     static GameController Game => GameController.inst;
@@ -138,7 +138,7 @@ public class BlockerTests
         Play.Level(6);
         Play.Checker();
         int tiles = Goal(0);
-        int onBoard = Play.Count(80);
+        int onBoard = Play.Count(Common.ITEM_TILE_COLLECT);
         Play.Put(4, 7, 0);
         Play.Put(4, 7, 2);
         Play.Put(4, 8, 1);
@@ -149,7 +149,7 @@ public class BlockerTests
         Play.Settle();
         Engine.Run(1f);
         Assert.Equal(tiles - 1, Goal(0));
-        Assert.True(Play.Count(80) >= onBoard);
+        Assert.True(Play.Count(Common.ITEM_TILE_COLLECT) >= onBoard);
     }
 
     // A run on row 4 of tests/Data/level_20x pulls down the piece under the static one at (2, 2):

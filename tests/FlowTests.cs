@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 12-19 of shared/JOBS.md: hints, stars, winning, running out of moves, restart, popups, sound.
+// Hints, stars, winning, running out of moves, restart, popups, sound.
 public class FlowTests
 {
     static GameController Game => GameController.inst;

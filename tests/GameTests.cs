@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Jobs 8-19 of shared/JOBS.md, played on the host's GameScene.
+// Opening a level, swipes and special pieces, played on the host's GameScene.
 public class GameTests
 {
     static GameController Game => GameController.inst;

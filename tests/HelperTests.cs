@@ -49,7 +49,7 @@ public class HelperTests
     [Fact]
     public void CountColHoleCountsEmptyCellsOnly()
     {
-        int[,] vals = { { -1, Common.CELL_DEFAULT_HOLE }, { 2, -1 }, { -1, 3 } };
+        int[,] vals = { { Common.CELL_EMPTY, Common.CELL_DEFAULT_HOLE }, { 2, Common.CELL_EMPTY }, { Common.CELL_EMPTY, 3 } };
         ITEM_INFO[,] info = new ITEM_INFO[3, 2];
         for (int i = 0; i < 3; i++)
         {
